@@ -1,0 +1,6 @@
+namespace ElreTra
+{	
+	// delegate for messages received
+	//
+	public delegate void ackEventHandler(object sender, MsgEventArgs e);
+}

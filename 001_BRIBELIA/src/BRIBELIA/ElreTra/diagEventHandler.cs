@@ -1,0 +1,6 @@
+namespace ElreTra
+{	
+	// delegate for diag tool
+	//
+	public delegate void diagEventHandler(object sender, MsgEventArgs e);
+}

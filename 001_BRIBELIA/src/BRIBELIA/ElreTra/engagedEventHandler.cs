@@ -1,0 +1,6 @@
+namespace ElreTra
+{
+	// delegate for messages received
+	//
+	public delegate void engagedEventHandler(object sender, EngagedMsgEventArgs e);
+}

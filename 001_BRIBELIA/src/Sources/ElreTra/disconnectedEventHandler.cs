@@ -1,0 +1,6 @@
+using System;
+
+namespace ElreTra
+{
+   public delegate void disconnectedEventHandler(object sender, EventArgs e);
+}
