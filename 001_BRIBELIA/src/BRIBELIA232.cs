@@ -95,13 +95,11 @@ namespace ElreTra
                 {
                     port.BaudRate = 4800;
                     port.DataBits = 8;
-                    port.DiscardNull = false;
                     port.DtrEnable = true;
                     port.Handshake = Handshake.None;
                     port.Parity = Parity.Odd;
                     port.RtsEnable = true;
                     port.StopBits = StopBits.One;
-                    port.ReceivedBytesThreshold = 1;
                     port.Open();
                 }
             }
@@ -141,13 +139,11 @@ namespace ElreTra
             {
                 port.BaudRate = 4800;
                 port.DataBits = 8;
-                port.DiscardNull = false;
                 port.DtrEnable = true;
                 port.Handshake = Handshake.None;
                 port.Parity = Parity.Odd;
                 port.RtsEnable = true;
                 port.StopBits = StopBits.One;
-                port.ReceivedBytesThreshold = 1;
                 port.Open();
                 inited = true;
 
@@ -455,7 +451,7 @@ namespace ElreTra
         #region Enqueing functions
         public void writeStoredCommand(byte line, byte branch, byte subbranch, byte address, ABIRStoredCommand cmd)
         {
-            if (cmd.binding == ABIRCommandBinding.none)
+            if (cmd.binding == ABIRCommandBinding.NO_BINDING)
             {
                 int mittente = (byte)ABDeviceType.CENTRAL_UNIT;
                 int destinatario = (byte)ABDeviceType.SHARED_RESOURCES;

@@ -26,11 +26,11 @@ namespace ElreTra
 		{
             ABMEssageHeader = header;
             ABMEssageData = data;
-            srcAddress = ABMEssageHeader[2];
+            srcAddress = ABMEssageHeader[3];
             dstLine = getLineFromHeader(ABMEssageHeader);
             dstBranch = getBranchFromHeader(ABMEssageHeader);
             dstSubBranch = getSubBranchFromHeader(ABMEssageHeader);
-            dstAddress = ABMEssageHeader[3];
+            dstAddress = ABMEssageHeader[2];
             msgType = (ABMessageType)(byte)((ABMEssageHeader[0] & 0xF8) >> 3);
             srcType = (ABDeviceType)(byte)(ABMEssageHeader[4] & 0x0F);
             dstType = (ABDeviceType)(byte)((ABMEssageHeader[4] & 0xF0) >> 4);
