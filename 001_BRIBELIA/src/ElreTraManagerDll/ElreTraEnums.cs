@@ -64,6 +64,15 @@ namespace ElreTra
         SOLAR_MOVEDOWN=22,
         DOORS_MOVEUP=23,
         DOORS_MOVEDOWN=24,
+        DIM_100=25,
+        SET_TEMP=26,
+        VENT_OFF=27,
+        VENT_MIN=28,
+        VENT_MED=29,
+        VENT_MAX=30,
+        VENT_AUTO=31,
+        LEVEL_RAISE=32,
+        LEVEL_LOWER=33,
     }
 
     public enum ABAnalogStep : byte

@@ -65,7 +65,7 @@ namespace NORVORA
         {
             string systemLang = CultureInfo.CurrentCulture.TwoLetterISOLanguageName;
 
-            if (!System.IO.File.Exists(GetUserDataPath() + "\\NORVORAConfig.ini"))
+            if (!System.IO.File.Exists(GetUserDataPath() + "\\SFWIRConfig.ini"))
             {
                 if ((from x in lingue where x.id == systemLang select x).Count() == 1)
                     defLangId = CultureInfo.CurrentCulture.TwoLetterISOLanguageName;

@@ -87,8 +87,8 @@ namespace NORVORA
             cboDeviceType.Items.Add(new ByteComboItem(Program.linguaCorr.getMessaggioByName("item31"), 16));
             cboDeviceType.Items.Add(new ByteComboItem(Program.linguaCorr.getMessaggioByName("item32"), 17));
 
-            cboSrcDevType.Items.Add(new ByteComboItem(Program.linguaCorr.getMessaggioByName("item4"), (byte)ABDeviceType.IR_REMOTE_AJ));
-            cboSrcDevType.Items.Add(new ByteComboItem(Program.linguaCorr.getMessaggioByName("item5"), (byte)ABDeviceType.SUPERVISOR));
+            cboSrcDevType.Items.Add(new ByteComboItem(Program.linguaCorr.getMessaggioByName("item4"), (byte)ABDeviceType.SHARED_RESOURCES));
+            cboSrcDevType.Items.Add(new ByteComboItem(Program.linguaCorr.getMessaggioByName("item5"), (byte)ABDeviceType.CENTRAL_UNIT));
 
             cboElreTraCommand.Items.Clear();
             cboElreTraCommand.Items.Add(Program.linguaCorr.getMessaggioByName("item28"));
@@ -109,7 +109,7 @@ namespace NORVORA
                 newcommanddata = null;
                 newcommandheader = null;
                 numRemoteKey.Value = (decimal)_cmd.keyCode;
-                chkRepeat.Checked = (_cmd.binding == ABIRCommandBinding.LOOP);
+                chkRepeat.Checked = (_cmd.binding == ABIRCommandBinding.BINDING_REPEAT);
                 cboElreTraCommand.Enabled = false;
 
                 pnlExisting.Visible = true;
@@ -135,8 +135,8 @@ namespace NORVORA
             function = Program.linguaCorr.getMessaggioByName("other");
             switch (msg.dstType)
             {
-                case ABDeviceType.BACKUP_ADDRESS_UNIT:
-                    if (msg.msgType == ABMessageType.BROADCAST_CONN_MSG)
+                case ABDeviceType.BINARY_OUTPUT:
+                    if (msg.msgType == ABMessageType.OPERATING_CONTROL_2)
                     {
                         if ((msg.ABMEssageData.Length == 1) && (msg.ABMEssageData[0] == 0x01))
                         {
@@ -152,8 +152,8 @@ namespace NORVORA
                         }
                     }
                     break;
-                case ABDeviceType.DIMMER_44:
-                    if (msg.msgType == ABMessageType.BROADCAST_ORDER_MSG)
+                case ABDeviceType.ANALOG_OUTPUT:
+                    if (msg.msgType == ABMessageType.ON_OFF_ANALOG_CONTROL)
                     {
                         if (msg.ABMEssageData.Length == 3)
                         {
@@ -464,11 +464,11 @@ namespace NORVORA
 
             if (chkRepeat.Checked)
             {
-                _cmd = new ABIRStoredCommand(ABIRCommandBinding.LOOP, destinationSlot, (byte)numRemoteKey.Value, newcommandheader, newcommanddata);
+                _cmd = new ABIRStoredCommand(ABIRCommandBinding.BINDING_REPEAT, destinationSlot, (byte)numRemoteKey.Value, newcommandheader, newcommanddata);
             }
             else
             {
-                _cmd = new ABIRStoredCommand(ABIRCommandBinding.ONE_SHOT, destinationSlot, (byte)numRemoteKey.Value, newcommandheader, newcommanddata);
+                _cmd = new ABIRStoredCommand(ABIRCommandBinding.BINDING_NO_REPEAT, destinationSlot, (byte)numRemoteKey.Value, newcommandheader, newcommanddata);
             }
 
             DialogResult = DialogResult.OK;
@@ -480,22 +480,22 @@ namespace NORVORA
             ABCommandType cmdtype = (ABCommandType)((ByteComboItem)cboCommandType.SelectedItem).id;
             switch (cmdtype)
             {
-                case ABCommandType.DIM_10:
-                case ABCommandType.BUTTON_PRESSED:
-                case ABCommandType.ON:
-                case ABCommandType.BUTTON_RELEASED:
-                case ABCommandType.DIM_INCREASE:
-                case ABCommandType.DIM_DECREASE:
-                case ABCommandType.TEMP_RAISE:
-                case ABCommandType.TEMP_LOWER:
-                case ABCommandType.SUP_RAISE:
-                case ABCommandType.SUP_LOWER:
-                case ABCommandType.OPEN:
-                case ABCommandType.CLOSE:
-                    return ABMessageType.BROADCAST_ORDER_MSG;
+                case ABCommandType.DIMMER:
+                case ABCommandType.DIMMER_CHANGESTATE:
+                case ABCommandType.DIMMER_ON:
+                case ABCommandType.DIMMER_OFF:
+                case ABCommandType.DIMMER_LIGHTUP:
+                case ABCommandType.DIMMER_LIGHTDOWN:
+                case ABCommandType.SHUTTER_MOVEUP:
+                case ABCommandType.SHUTTER_MOVEDOWN:
+                case ABCommandType.SOLAR_MOVEUP:
+                case ABCommandType.SOLAR_MOVEDOWN:
+                case ABCommandType.DOORS_MOVEUP:
+                case ABCommandType.DOORS_MOVEDOWN:
+                    return ABMessageType.ON_OFF_ANALOG_CONTROL;
                 case ABCommandType.DIM_100:
-                case ABCommandType.TOGGLE_STATE:
-                case ABCommandType.OFF:
+                case ABCommandType.SIMPLE_CHANGESTATE:
+                case ABCommandType.SIMPLE_OFF:
                 case ABCommandType.SET_TEMP:
                 case ABCommandType.VENT_OFF:
                 case ABCommandType.VENT_MIN:
@@ -505,7 +505,7 @@ namespace NORVORA
                 case ABCommandType.LEVEL_RAISE:
                 case ABCommandType.LEVEL_LOWER:
                 default:
-                    return ABMessageType.BROADCAST_CONN_MSG;
+                    return ABMessageType.OPERATING_CONTROL_2;
             }
 
         }
@@ -515,35 +515,35 @@ namespace NORVORA
             ABCommandType cmdtype = (ABCommandType)((ByteComboItem)cboCommandType.SelectedItem).id;
             switch (cmdtype)
             {
-                case ABCommandType.DIM_10:
+                case ABCommandType.DIMMER:
                     return new byte[] {0x51, convToDimmerState((int)numDimmerLevel.Value), 0x00};
-                case ABCommandType.BUTTON_PRESSED:
+                case ABCommandType.DIMMER_CHANGESTATE:
                     return new byte[] { 0x81 };
-                case ABCommandType.DIM_DECREASE:
+                case ABCommandType.DIMMER_LIGHTDOWN:
                     return new byte[] { 0x61, 0xf8 };
-                case ABCommandType.DIM_INCREASE:
+                case ABCommandType.DIMMER_LIGHTUP:
                     return new byte[] { 0x61, 0x08 };
-                case ABCommandType.BUTTON_RELEASED:
+                case ABCommandType.DIMMER_OFF:
                     return new byte[] { 0xC1 };
-                case ABCommandType.ON:
+                case ABCommandType.DIMMER_ON:
                     return new byte[] { 0x41 };
                 default:
                     return new byte[] { 0x02 };
-                 case ABCommandType.OFF:
+                 case ABCommandType.SIMPLE_OFF:
                     return new byte[] { 0x03 };
-                 case ABCommandType.ON_TEMP:
+                 case ABCommandType.SIMPLE_ON:
                     return new byte[] { 0x01 };
-                 case ABCommandType.TEMP_LOWER:
+                 case ABCommandType.SHUTTER_MOVEDOWN:
                     return new byte[] { 0xc2 };
-                 case ABCommandType.TEMP_RAISE:
+                 case ABCommandType.SHUTTER_MOVEUP:
                     return new byte[] { 0x42 };
-                 case ABCommandType.SUP_LOWER:
+                 case ABCommandType.SOLAR_MOVEDOWN:
                     return new byte[] { 0xc4 };
-                 case ABCommandType.SUP_RAISE:
+                 case ABCommandType.SOLAR_MOVEUP:
                     return new byte[] { 0x44 };
-                 case ABCommandType.CLOSE:
+                 case ABCommandType.DOORS_MOVEDOWN:
                     return new byte[] { 0xc3 };
-                 case ABCommandType.OPEN:
+                 case ABCommandType.DOORS_MOVEUP:
                     return new byte[] { 0x43 };
             }
         }
@@ -553,14 +553,14 @@ namespace NORVORA
             switch (((ByteComboItem)cboDeviceType.SelectedItem).id)
             {
                 case 1:
-                    return ABDeviceType.BACKUP_ADDRESS_UNIT;
+                    return ABDeviceType.BINARY_OUTPUT;
                 case 2:
                 case 3:
                 case 16:
                 case 17:
-                    return ABDeviceType.DIMMER_44;
+                    return ABDeviceType.ANALOG_OUTPUT;
                 default:
-                    return ABDeviceType.BACKUP_ADDRESS_UNIT;
+                    return ABDeviceType.BINARY_OUTPUT;
             }
         }
 
@@ -589,29 +589,29 @@ namespace NORVORA
             switch (((ByteComboItem)cboDeviceType.SelectedItem).id)
             {
                 case 1:
-                    cboCommandType.Items.Add(new ByteComboItem(Program.linguaCorr.getMessaggioByName("change_state"), ((byte)ABCommandType.TOGGLE_STATE)));
-                    cboCommandType.Items.Add(new ByteComboItem(Program.linguaCorr.getMessaggioByName("on"), ((byte)ABCommandType.ON_TEMP)));
-                    cboCommandType.Items.Add(new ByteComboItem(Program.linguaCorr.getMessaggioByName("off"), ((byte)ABCommandType.OFF)));
+                    cboCommandType.Items.Add(new ByteComboItem(Program.linguaCorr.getMessaggioByName("change_state"), ((byte)ABCommandType.SIMPLE_CHANGESTATE)));
+                    cboCommandType.Items.Add(new ByteComboItem(Program.linguaCorr.getMessaggioByName("on"), ((byte)ABCommandType.SIMPLE_ON)));
+                    cboCommandType.Items.Add(new ByteComboItem(Program.linguaCorr.getMessaggioByName("off"), ((byte)ABCommandType.SIMPLE_OFF)));
                     break;
                 case 2:
-                    cboCommandType.Items.Add(new ByteComboItem(Program.linguaCorr.getMessaggioByName("change_state"), (byte)ABCommandType.BUTTON_PRESSED));
-                    cboCommandType.Items.Add(new ByteComboItem(Program.linguaCorr.getMessaggioByName("on"), (byte)ABCommandType.ON));
-                    cboCommandType.Items.Add(new ByteComboItem(Program.linguaCorr.getMessaggioByName("off"), (byte)ABCommandType.BUTTON_RELEASED));
-                    cboCommandType.Items.Add(new ByteComboItem(Program.linguaCorr.getMessaggioByName("level_increment"), (byte)ABCommandType.DIM_INCREASE));
-                    cboCommandType.Items.Add(new ByteComboItem(Program.linguaCorr.getMessaggioByName("level_decrement"), (byte)ABCommandType.DIM_DECREASE));
-                    cboCommandType.Items.Add(new ByteComboItem(Program.linguaCorr.getMessaggioByName("set_level"), (byte)ABCommandType.DIM_10));
+                    cboCommandType.Items.Add(new ByteComboItem(Program.linguaCorr.getMessaggioByName("change_state"), (byte)ABCommandType.DIMMER_CHANGESTATE));
+                    cboCommandType.Items.Add(new ByteComboItem(Program.linguaCorr.getMessaggioByName("on"), (byte)ABCommandType.DIMMER_ON));
+                    cboCommandType.Items.Add(new ByteComboItem(Program.linguaCorr.getMessaggioByName("off"), (byte)ABCommandType.DIMMER_OFF));
+                    cboCommandType.Items.Add(new ByteComboItem(Program.linguaCorr.getMessaggioByName("level_increment"), (byte)ABCommandType.DIMMER_LIGHTUP));
+                    cboCommandType.Items.Add(new ByteComboItem(Program.linguaCorr.getMessaggioByName("level_decrement"), (byte)ABCommandType.DIMMER_LIGHTDOWN));
+                    cboCommandType.Items.Add(new ByteComboItem(Program.linguaCorr.getMessaggioByName("set_level"), (byte)ABCommandType.DIMMER));
                     break;
                 case 3:
-                    cboCommandType.Items.Add(new ByteComboItem(Program.linguaCorr.getMessaggioByName("raise"), (byte)ABCommandType.TEMP_RAISE));
-                    cboCommandType.Items.Add(new ByteComboItem(Program.linguaCorr.getMessaggioByName("lower"), (byte)ABCommandType.TEMP_LOWER));
+                    cboCommandType.Items.Add(new ByteComboItem(Program.linguaCorr.getMessaggioByName("raise"), (byte)ABCommandType.SHUTTER_MOVEUP));
+                    cboCommandType.Items.Add(new ByteComboItem(Program.linguaCorr.getMessaggioByName("lower"), (byte)ABCommandType.SHUTTER_MOVEDOWN));
                     break;
                 case 16:
-                    cboCommandType.Items.Add(new ByteComboItem(Program.linguaCorr.getMessaggioByName("raise"), (byte)ABCommandType.SUP_RAISE));
-                    cboCommandType.Items.Add(new ByteComboItem(Program.linguaCorr.getMessaggioByName("lower"), (byte)ABCommandType.SUP_LOWER));
+                    cboCommandType.Items.Add(new ByteComboItem(Program.linguaCorr.getMessaggioByName("raise"), (byte)ABCommandType.SOLAR_MOVEUP));
+                    cboCommandType.Items.Add(new ByteComboItem(Program.linguaCorr.getMessaggioByName("lower"), (byte)ABCommandType.SOLAR_MOVEDOWN));
                     break;
                 case 17:
-                    cboCommandType.Items.Add(new ByteComboItem(Program.linguaCorr.getMessaggioByName("open"), (byte)ABCommandType.OPEN));
-                    cboCommandType.Items.Add(new ByteComboItem(Program.linguaCorr.getMessaggioByName("close"), (byte)ABCommandType.CLOSE));
+                    cboCommandType.Items.Add(new ByteComboItem(Program.linguaCorr.getMessaggioByName("open"), (byte)ABCommandType.DOORS_MOVEUP));
+                    cboCommandType.Items.Add(new ByteComboItem(Program.linguaCorr.getMessaggioByName("close"), (byte)ABCommandType.DOORS_MOVEDOWN));
                     break;
             }
             cboCommandType.SelectedIndex = 0;
@@ -633,7 +633,7 @@ namespace NORVORA
 
         private void cboCommandType_SelectedIndexChanged(object sender, EventArgs e)
         {
-            if (((ByteComboItem)cboCommandType.SelectedItem).id == (byte)ABCommandType.DIM_10)
+            if (((ByteComboItem)cboCommandType.SelectedItem).id == (byte)ABCommandType.DIMMER)
             {
                 numDimmerLevel.Visible = true;
                 lblLevel.Visible = true;

@@ -124,13 +124,13 @@ namespace NORVORA
             ABIRTolerance tmp = val;
             switch (tmp)
             {
-                case ABIRTolerance.HIGH:
+                case ABIRTolerance.MAXIMUM:
                     toRet = Program.linguaCorr.getMessaggioByName("maximum");
                     break;
                 case ABIRTolerance.MEDIUM:
                     toRet = Program.linguaCorr.getMessaggioByName("medium");
                     break;
-                case ABIRTolerance.LOW:
+                case ABIRTolerance.MINIMUM:
                     toRet = Program.linguaCorr.getMessaggioByName("minimum");
                     break;
                 default:

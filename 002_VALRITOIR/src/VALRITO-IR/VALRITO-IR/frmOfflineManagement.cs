@@ -439,19 +439,19 @@ namespace NORVORA
                 return (3 * (currdim - 1)) + 10;
         }
 
-        private String typeToNameLookup(ABDeviceType type)
+        private static String typeToNameLookup(ABDeviceType type)
         {
             String nameOutput = System.Enum.GetName(typeof(ABDeviceType), type);
             return nameOutput;
         }
 
-        private void reverseParse(ABIRStoredCommand _cmd, out string cmdtype, out string dstAddress, out string dsttype)
+        private static void reverseParse(ABIRStoredCommand _cmd, out string cmdtype, out string dstAddress, out string dsttype)
         {
             String cmd_msgdata = Program.linguaCorr.getMessaggioByName("other");
             switch (_cmd.ABMessage.dstType)
             {
-                case ABDeviceType.Lighting:
-                    if (_cmd.ABMessage.msgType == ABMessageType.Output)
+                case ABDeviceType.ANALOG_OUTPUT:
+                    if (_cmd.ABMessage.msgType == ABMessageType.ON_OFF_ANALOG_CONTROL)
                     {
                         if (_cmd.ABMessage.ABMEssageData.Length == 3)
                         {
@@ -485,9 +485,9 @@ namespace NORVORA
                     }
                     break;
                     
-                case ABDeviceType.Curtains:
+                case ABDeviceType.BINARY_OUTPUT:
 
-                    if (_cmd.ABMessage.msgType == ABMessageType.Control)
+                    if (_cmd.ABMessage.msgType == ABMessageType.OPERATING_CONTROL_2)
                     {
                         if (_cmd.ABMessage.ABMEssageData.Length == 1 && _cmd.ABMessage.ABMEssageData[0] == 1) cmd_msgdata = Program.linguaCorr.getMessaggioByName("item14");
                         else if (_cmd.ABMessage.ABMEssageData.Length == 1 && _cmd.ABMessage.ABMEssageData[0] == 3) cmd_msgdata = Program.linguaCorr.getMessaggioByName("item15");
@@ -508,16 +508,25 @@ namespace NORVORA
                 dstAddress += subBranch;
             }
             
-            dsttype = this.typeToNameLookup(_cmd.ABMessage.dstType);
+            dsttype = typeToNameLookup(_cmd.ABMessage.dstType);
         }
 
         private void compilaListaComandi()
+        {
+            compilaListaComandi(lstCommands, commands);
+            updateCounter();
+        }
+
+        /// <summary>
+        /// Riempie una lista con i comandi memorizzati (usata anche da frmCommands).
+        /// </summary>
+        internal static void compilaListaComandi(ListView lstCommands, List<ABIRStoredCommand> commands)
         {
             lstCommands.Items.Clear();
             foreach (ABIRStoredCommand current in commands)
             {
                 String _type, _address, _da; 
-                this.reverseParse(current, out _da, out _address, out _type);
+                reverseParse(current, out _da, out _address, out _type);
 
                 ListViewItem lvi = new ListViewItem();
                 lvi.Tag = current.slotIndex;
@@ -536,7 +545,7 @@ namespace NORVORA
                 lvi.SubItems.Add(lvis);
 
                 lvis = new ListViewItem.ListViewSubItem();
-                if (current.binding == ABIRCommandBinding.CommandTypeBound)
+                if (current.binding == ABIRCommandBinding.BINDING_NO_REPEAT)
 	            {
                     lvis.Text = Program.linguaCorr.getMessaggioByName("no");
 	            }
@@ -547,7 +556,6 @@ namespace NORVORA
                 lvi.SubItems.Add(lvis);
                 lstCommands.Items.Add(lvi);
             }
-            updateCounter();
         }
 
         private void updateCounter()

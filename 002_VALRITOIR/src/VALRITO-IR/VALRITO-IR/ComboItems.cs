@@ -1,0 +1,42 @@
+using System.Windows.Forms;
+
+namespace NORVORA
+{
+    public class ByteComboItem
+    {
+        public string text;
+        public byte id;
+
+        public ByteComboItem(string testo, byte valore)
+        {
+            text = testo;
+            id = valore;
+        }
+
+        public override string ToString()
+        {
+            return text;
+        }
+    }
+
+    public class BoolComboItem
+    {
+        public string text;
+        public bool value;
+
+        public BoolComboItem(string testo, bool valore)
+        {
+            text = testo;
+            value = valore;
+        }
+
+        public override string ToString()
+        {
+            return text;
+        }
+    }
+
+    public class ExtNumericUpDown : NumericUpDown
+    {
+    }
+}
