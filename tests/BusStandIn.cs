@@ -13,19 +13,29 @@ namespace Tests
     {
         public readonly string Port = Path.Combine(Path.GetTempPath(), "ttyBUS-test-" + Guid.NewGuid().ToString("N").Substring(0, 8));
         readonly Process process;
+        readonly System.Collections.Concurrent.ConcurrentQueue<string> printed = new System.Collections.Concurrent.ConcurrentQueue<string>();
+
+        /// <summary>The repository's top folder.</summary>
+        public static string Root
+        {
+            get
+            {
+                string dir = AppDomain.CurrentDomain.BaseDirectory;
+                while (!File.Exists(Path.Combine(dir, "stubs", "busstandin.py")))
+                    dir = Path.GetDirectoryName(dir);
+                return dir;
+            }
+        }
 
         public BusStandIn()
         {
-            string dir = AppDomain.CurrentDomain.BaseDirectory;
-            while (!File.Exists(Path.Combine(dir, "stubs", "busstandin.py")))
-                dir = Path.GetDirectoryName(dir);
-            process = Process.Start(new ProcessStartInfo("python3", "\"" + Path.Combine(dir, "stubs", "busstandin.py") + "\" " + Port)
+            process = Process.Start(new ProcessStartInfo("python3", "\"" + Path.Combine(Root, "stubs", "busstandin.py") + "\" " + Port)
             {
                 UseShellExecute = false,
                 RedirectStandardInput = true,
                 RedirectStandardOutput = true,
             });
-            process.OutputDataReceived += (s, e) => { if (e.Data != null) Console.WriteLine(e.Data); };
+            process.OutputDataReceived += (s, e) => { if (e.Data != null) printed.Enqueue(e.Data); };
             process.BeginOutputReadLine();
             for (int i = 0; i < 100 && !File.Exists(Port); i++)
                 Thread.Sleep(50);
@@ -35,6 +45,15 @@ namespace Tests
         {
             process.StandardInput.WriteLine("key {0:X2} {1:X2} {2:X2} {3:X2}", address, remote, key, toggle);
             process.StandardInput.Flush();
+        }
+
+        /// <summary>Whether the stand-in printed a line holding the text (a frame it got or sent).</summary>
+        public bool Printed(string text)
+        {
+            foreach (string line in printed)
+                if (line.Contains(text))
+                    return true;
+            return false;
         }
 
         public void Dispose()
