@@ -109,7 +109,7 @@ namespace Tests
             var languages = xmlParser.getLingue();
             Assert.Equal(new[] { "en", "it" }, languages.Select(l => l.id).OrderBy(x => x));
             foreach (language l in languages)
-                Assert.Empty(asked.Where(name => !l.messaggi.ContainsKey(name)));
+                Assert.DoesNotContain(asked, name => !l.messaggi.ContainsKey(name));
         }
 
         [Fact]
