@@ -25,13 +25,17 @@ TYPE_NAMES = {0: "CENTRAL_UNIT", 4: "BINARY_OUTPUT", 7: "ANALOG_OUTPUT", 8: "PER
 STATE = os.environ.get("ELRETRA_BUS_STATE", "/tmp/elretra-bus.state")
 
 
-def frame(msg_type, sub, dst_addr, src_addr, dst_type, src_type, data):
-    """A frame as MessageBuilder builds it, CRC added, every byte inverted for the wire."""
-    head = [(msg_type << 3) | (sub - 1 if sub else 0), (len(data) + 6) | (0x20 if sub else 0),
-            dst_addr, src_addr, (dst_type << 4) | src_type]
-    body = head + list(data)
+def wire(body):
+    """Header and data with the CRC added, every byte inverted for the wire."""
+    body = list(body)
     crc = (~sum(0xFF ^ b for b in body)) & 0xFFFF
     return bytes(0xFF ^ b for b in body + [crc >> 8, crc & 0xFF])
+
+
+def frame(msg_type, sub, dst_addr, src_addr, dst_type, src_type, data):
+    """A frame as MessageBuilder builds it."""
+    return wire([(msg_type << 3) | (sub - 1 if sub else 0), (len(data) + 6) | (0x20 if sub else 0),
+                 dst_addr, src_addr, (dst_type << 4) | src_type] + list(data))
 
 
 def describe(plain):
@@ -148,9 +152,7 @@ class Bus:
                 self.send(rec.reply(0x08, [0x00, toggle, remote, key]))
                 for binding, slot_key, stored in rec.slots:
                     if binding and slot_key == key and rec.remote == remote:
-                        plain = list(stored)
-                        crc = (~sum(0xFF ^ b for b in plain)) & 0xFFFF
-                        self.send(bytes(0xFF ^ b for b in plain + [crc >> 8, crc & 0xFF]))
+                        self.send(wire(stored))
 
     def other_devices(self):
         frames = [frame(0x08, 0, 0x12, 1, 4, CENTRAL_UNIT, [0x02]),

@@ -29,14 +29,7 @@ namespace NORVORA
             parameters = pars;
             InitializeComponent();
 
-            cboCarrier.Items.Add(new ByteComboItem("36.0kHz", 36));
-            cboCarrier.Items.Add(new ByteComboItem("38.0kHz", 38));
-            cboCarrier.Items.Add(new ByteComboItem("40.0kHz", 40));
-            cboToggle.Items.Add(new BoolComboItem(Program.linguaCorr.getMessaggioByName("yes"), true));
-            cboToggle.Items.Add(new BoolComboItem(Program.linguaCorr.getMessaggioByName("no"), false));
-            cboTolerance.Items.Add(new ByteComboItem(Program.linguaCorr.getMessaggioByName("minimum"), 1));
-            cboTolerance.Items.Add(new ByteComboItem(Program.linguaCorr.getMessaggioByName("medium"), 2));
-            cboTolerance.Items.Add(new ByteComboItem(Program.linguaCorr.getMessaggioByName("maximum"), 3));
+            frmOfflineManagement.riempiCombo(cboCarrier, cboToggle, cboTolerance);
 
             numAddress.Value = parameters.address;
             numRemote.Value = Math.Min(parameters.remoteaddress, numRemote.Maximum);

@@ -605,6 +605,16 @@ namespace NORVORA
             lstCommands.Columns[3].Text = Program.linguaCorr.getMessaggioByName("item26");
             lstCommands.Columns[4].Text = Program.linguaCorr.getMessaggioByName("item27");
 
+            riempiCombo(cboCarrier, cboToggle, cboTolerance);
+
+            updateCounter();
+        }
+
+        /// <summary>
+        /// Portanti, toggle e tolleranze tra cui scegliere (usata anche da frmParameters).
+        /// </summary>
+        internal static void riempiCombo(ComboBox cboCarrier, ComboBox cboToggle, ComboBox cboTolerance)
+        {
             cboCarrier.Items.Add(new ByteComboItem("36.0kHz", 36));
             cboCarrier.Items.Add(new ByteComboItem("38.0kHz", 38));
             cboCarrier.Items.Add(new ByteComboItem("40.0kHz", 40));
@@ -615,8 +625,6 @@ namespace NORVORA
             cboTolerance.Items.Add(new ByteComboItem(Program.linguaCorr.getMessaggioByName("minimum"), 1));
             cboTolerance.Items.Add(new ByteComboItem(Program.linguaCorr.getMessaggioByName("medium"), 2));
             cboTolerance.Items.Add(new ByteComboItem(Program.linguaCorr.getMessaggioByName("maximum"), 3));
-
-            updateCounter();
         }
 
         private void btnSave_Click(object sender, EventArgs e)
