@@ -198,7 +198,11 @@ namespace Tests
             var form = new frmCommandDetails(null, Receiver(0x21), 3, true);
             form.Show();
             Ui.Get<NumericUpDown>(form, "numDstAddress").Value = 0x12;
+            Ui.Get<NumericUpDown>(form, "numRemoteKey").Text = "7";
+            Ui.Get<NumericUpDown>(form, "numDstRouting").Text = "2";
             var light = Store(form);
+            Assert.Equal(7, light.keyCode);
+            Assert.Equal(2, light.ABMessage.dstSubBranch);
             Assert.Equal(ABIRCommandBinding.BINDING_NO_REPEAT, light.binding);
             Assert.Equal(3, light.slotIndex);
             Assert.Equal(ABDeviceType.BINARY_OUTPUT, light.ABMessage.dstType);

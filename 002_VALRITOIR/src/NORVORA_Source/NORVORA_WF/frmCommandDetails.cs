@@ -715,14 +715,14 @@ namespace NORVORA
             this.lblSrcDevType = new System.Windows.Forms.Label();
             this.cboSrcDevType = new System.Windows.Forms.ComboBox();
             this.chkUseDefault = new System.Windows.Forms.CheckBox();
-            this.numDstRouting = new System.Windows.Forms.NumericUpDown();
+            this.numDstRouting = new ExtNumericUpDown();
             this.lblRouting = new System.Windows.Forms.Label();
             this.lblHeaderDestination = new System.Windows.Forms.Label();
             this.lblHeaderSource = new System.Windows.Forms.Label();
             this.lblVseparator = new System.Windows.Forms.Label();
             this.lblDstAddress = new System.Windows.Forms.Label();
             this.lblPercent = new System.Windows.Forms.Label();
-            this.numDimmerLevel = new System.Windows.Forms.NumericUpDown();
+            this.numDimmerLevel = new ExtNumericUpDown();
             this.lblLevel = new System.Windows.Forms.Label();
             this.cboCommandType = new System.Windows.Forms.ComboBox();
             this.lblCommandType = new System.Windows.Forms.Label();

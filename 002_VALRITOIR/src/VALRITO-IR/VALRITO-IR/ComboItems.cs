@@ -38,5 +38,10 @@ namespace NORVORA
 
     public class ExtNumericUpDown : NumericUpDown
     {
+        protected override void OnTextChanged(System.EventArgs e)
+        {
+            base.OnTextChanged(e);
+            UserEdit = true; // Mono non segna come modifica il primo tasto digitato: senza questo un numero di una cifra va perso
+        }
     }
 }
