@@ -7,7 +7,8 @@ the state file ($ELRETRA_BUS_STATE, default /tmp/elretra-bus.state): "CTS DSR", 
 is on the bus. It plays three receivers (two on no sub-branch, one on sub-branch 1), each with its
 parameters and 32 slots, and answers the requests of the IR receiver protocol from that state. Every few
 seconds a supervisor, a thermostat or a 53AB-ECO puts a frame on the bus. Each frame is printed.
-A line "key ADDR REMOTE KEY [TOGGLE]" (hex) on standard input is a key press at receiver ADDR.
+A line "key ADDR REMOTE KEY [TOGGLE]" (hex) on standard input is a key press at receiver ADDR; a line
+"raw BYTE..." (hex) puts just those bytes on the bus, inverted, in one window (line noise, a cut frame).
 
     python3 stubs/busstandin.py /tmp/ttyBUS
 """
@@ -102,7 +103,8 @@ class Bus:
             self.set_cts(0)
             time.sleep(0.01)
             os.write(self.master, wire)
-            print("sent   " + describe(bytes(0xFF ^ b for b in wire)), flush=True)
+            plain = bytes(0xFF ^ b for b in wire)
+            print("sent   " + (describe(plain) if len(plain) > 6 and len(plain) == (plain[1] & 0x1F) + 1 else "raw " + plain.hex(" ").upper()), flush=True)
             time.sleep(0.04)
             self.set_cts(1)
             time.sleep(0.06)
@@ -172,8 +174,10 @@ class Bus:
             if len(words) in (4, 5) and words[0] == "key":
                 values = [int(w, 16) for w in words[1:]]
                 self.key(values[0], values[1], values[2], values[3] if len(values) == 4 else 0)
+            elif len(words) > 1 and words[0] == "raw":
+                self.send(bytes(0xFF ^ int(w, 16) for w in words[1:]))
             elif words:
-                print("? key ADDR REMOTE KEY [TOGGLE]", flush=True)
+                print("? key ADDR REMOTE KEY [TOGGLE] | raw BYTE...", flush=True)
 
     def close(self):
         for path in (self.link, STATE):

@@ -41,9 +41,13 @@ namespace Tests
                 Thread.Sleep(50);
         }
 
-        public void Key(byte address, byte remote, byte key, byte toggle = 0)
+        public void Key(byte address, byte remote, byte key, byte toggle = 0) =>
+            Line(string.Format("key {0:X2} {1:X2} {2:X2} {3:X2}", address, remote, key, toggle));
+
+        /// <summary>A line on the stand-in's standard input ("key ...", "raw ...").</summary>
+        public void Line(string line)
         {
-            process.StandardInput.WriteLine("key {0:X2} {1:X2} {2:X2} {3:X2}", address, remote, key, toggle);
+            process.StandardInput.WriteLine(line);
             process.StandardInput.Flush();
         }
 

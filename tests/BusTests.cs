@@ -114,6 +114,22 @@ namespace Tests
         }
 
         [Fact]
+        public void L3_FramesCutShortOnTheLineDoNotStopTheReading()
+        {
+            AssignedMsgEventArgs assigned = null;
+            Plant.ab.assignedReceived += (s, e) => assigned = e;
+            for (int i = 0; i < 3; i++)
+            {
+                bus.Line("raw 68 12 01 21 0A 89 00");   // a parameters reply that lost 12 of its 19 bytes
+                Thread.Sleep(1500);
+                assigned = null;
+                Plant.ab.readAssigned(0, 0, 0, 0x21);
+                Assert.NotNull(BusStandIn.Wait(() => assigned));
+            }
+            Assert.True(Plant.ab.busConnected);
+        }
+
+        [Fact]
         public void L3_LostBusRaisesBusDisconnected()
         {
             var lost = new ManualResetEventSlim();

@@ -27,6 +27,10 @@ namespace Tests
             Assert.Equal(0x01, msg.srcAddress);
             Assert.Equal(3, msg.dstSubBranch);
             Assert.Equal(0, new ABMessageStructure(frame.Take(5).ToArray(), new byte[] { 1 }).dstSubBranch);
+
+            // the supervisor receives both types, but a light (BINARY_OUTPUT) never sends the analog control
+            Assert.True(MessageBuilder.isAllowed(MessageBuilder.buildMessage(ABDeviceType.BINARY_OUTPUT, ABDeviceType.CENTRAL_UNIT, new byte[] { 0x01 }, 0x12, 1, 0, 0, 0, ABMessageType.PERMANENT_STATE, false)));
+            Assert.False(MessageBuilder.isAllowed(MessageBuilder.buildMessage(ABDeviceType.BINARY_OUTPUT, ABDeviceType.CENTRAL_UNIT, new byte[] { 0x01 }, 0x12, 1, 0, 0, 0, ABMessageType.ON_OFF_ANALOG_CONTROL, false)));
         }
 
         [Theory]

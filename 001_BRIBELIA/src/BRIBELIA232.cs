@@ -21,6 +21,7 @@ namespace ElreTra
         List<QueueMessage> messagesQueue = new List<QueueMessage>();
         List<QueueMessage> prioMessagesQueue = new List<QueueMessage>();
         List<byte[]> rxQueue = new List<byte[]>();
+        object queuesLock = new object(); //messagesQueue e prioMessagesQueue: scritte da piu' thread, svuotate dal Timer
         private int tries = 0;
 
         //Public Variables
@@ -114,8 +115,12 @@ namespace ElreTra
                 {
                     if ((rxQueue != null) && (rxQueue.Count > 0))
                     {
-                        byte[] data = rxQueue[0];
-                        rxQueue.RemoveAt(0);
+                        byte[] data;
+                        lock (rxQueue)
+                        {
+                            data = rxQueue[0];
+                            rxQueue.RemoveAt(0);
+                        }
                         if (Plant.mon != null)
                             Plant.mon.receiveMe(data);
                         analyzeMessage(data);
@@ -207,10 +212,13 @@ namespace ElreTra
             QueueMessage muex = new QueueMessage();
             muex.tries = 0;
             muex.data = data;
-            if (prio == true)
-                prioMessagesQueue.Add(muex);
-            else
-                messagesQueue.Add(muex);
+            lock (queuesLock)
+            {
+                if (prio == true)
+                    prioMessagesQueue.Add(muex);
+                else
+                    messagesQueue.Add(muex);
+            }
         }
         public void enQueue(byte[] data, bool prio, bool thermomsg = false, byte add = 0, byte subbranch = 0)
         {
@@ -220,10 +228,13 @@ namespace ElreTra
             msg.isThermoMsg = thermomsg;
             msg.address = add;
             msg.subbranche = subbranch;
-            if (prio == true)
-                prioMessagesQueue.Add(msg);
-            else
-                messagesQueue.Add(msg);
+            lock (queuesLock)
+            {
+                if (prio == true)
+                    prioMessagesQueue.Add(msg);
+                else
+                    messagesQueue.Add(msg);
+            }
         }
         public void ForceEnQueue(byte[] data, bool prio)
         {
@@ -232,10 +243,13 @@ namespace ElreTra
                 QueueMessage msg = new QueueMessage();
                 msg.tries = 0;
                 msg.data = data;
-                if (prio == true)
-                    prioMessagesQueue.Add(msg);
-                else
-                    messagesQueue.Add(msg);
+                lock (queuesLock)
+                {
+                    if (prio == true)
+                        prioMessagesQueue.Add(msg);
+                    else
+                        messagesQueue.Add(msg);
+                }
             }
             else
             {
@@ -289,13 +303,16 @@ namespace ElreTra
                     }
                     else
                     {
-                        while (messagesQueue.Count > 0)
+                        lock (queuesLock)
                         {
-                            messagesQueue.RemoveAt(0);
-                        }
-                        while (prioMessagesQueue.Count > 0)
-                        {
-                            prioMessagesQueue.RemoveAt(0);
+                            while (messagesQueue.Count > 0)
+                            {
+                                messagesQueue.RemoveAt(0);
+                            }
+                            while (prioMessagesQueue.Count > 0)
+                            {
+                                prioMessagesQueue.RemoveAt(0);
+                            }
                         }
                         Thread.Sleep(500);
                     }
@@ -308,39 +325,42 @@ namespace ElreTra
 
         private void sendFirstInQueue()
         {
-            if (prioMessagesQueue.Count > 0)
-            {
-                while (prioMessagesQueue[0] == null)
-                    prioMessagesQueue.RemoveAt(0);
-            }
-
-            if (messagesQueue.Count > 0)
-            {
-                while (messagesQueue[0] == null)
-                    messagesQueue.RemoveAt(0);
-
-
-            }
             QueueMessage muex = new QueueMessage();
-            if (prioMessagesQueue.Count > 0)
+            lock (queuesLock)
             {
                 if (prioMessagesQueue.Count > 0)
                 {
-                    muex = prioMessagesQueue[0];
-                    prioMessagesQueue.RemoveAt(0);
+                    while (prioMessagesQueue[0] == null)
+                        prioMessagesQueue.RemoveAt(0);
                 }
-            }
-            else if (messagesQueue.Count > 0)
-            {
+
                 if (messagesQueue.Count > 0)
                 {
-                    muex = messagesQueue[0];
-                    messagesQueue.RemoveAt(0);
+                    while (messagesQueue[0] == null)
+                        messagesQueue.RemoveAt(0);
+
+
                 }
-            }
-            else
-            {
-                return;
+                if (prioMessagesQueue.Count > 0)
+                {
+                    if (prioMessagesQueue.Count > 0)
+                    {
+                        muex = prioMessagesQueue[0];
+                        prioMessagesQueue.RemoveAt(0);
+                    }
+                }
+                else if (messagesQueue.Count > 0)
+                {
+                    if (messagesQueue.Count > 0)
+                    {
+                        muex = messagesQueue[0];
+                        messagesQueue.RemoveAt(0);
+                    }
+                }
+                else
+                {
+                    return;
+                }
             }
 
 
@@ -367,7 +387,8 @@ namespace ElreTra
             if (muex.tries < 3)
             {
                 muex.tries++;
-                messagesQueue.Insert(0, muex);
+                lock (queuesLock)
+                    messagesQueue.Insert(0, muex);
             }
         }
 
@@ -713,17 +734,20 @@ namespace ElreTra
                             busConnected = true;
                             dia = false;
 
-                            while (port.BytesToRead < 2 && killThreads == false)
+                            DateTime scadenza = DateTime.Now.AddMilliseconds(500); //frame troncato o byte persi: non si aspetta per sempre
+                            while (port.BytesToRead < 2 && killThreads == false && DateTime.Now < scadenza)
                             {
                                 System.Threading.Thread.Sleep(0);
                             }
                             if (killThreads == true)
                                 break;
+                            if (port.BytesToRead < 2)
+                                throw new Exception();
 
                             byte prior = (byte)port.ReadByte();
                             byte lung = (byte)port.ReadByte();
                             int lenght = ((~lung) & 0x1F) + 1;
-                            while (port.BytesToRead < (lenght - 2))
+                            while (port.BytesToRead < (lenght - 2) && killThreads == false && DateTime.Now < scadenza)
                             {
                                 System.Threading.Thread.Sleep(0);
                             }
@@ -738,7 +762,9 @@ namespace ElreTra
                                 }
 
 
-                                rxQueue.Add(data);
+                                lock (rxQueue)
+                                    rxQueue.Add(data);
+                                tries = 0;
                             }
                             else
                             {

@@ -33,8 +33,8 @@ namespace ElreTra
                 }
             }
             if ( !found ) return false;
-            found = false;
-            foreach ( ABMessageType msg in msgRX )
+            found = ( msgTX.Count == 0 ); //mittente senza lista di trasmissione (es. SHARED_RESOURCES, i ricevitori IR): non si controlla
+            foreach ( ABMessageType msg in msgTX )
             {
                 if ( ( byte ) msg == operationControl )
                 {
