@@ -127,8 +127,8 @@ namespace Tests
             Assert.True(Ui.Until(() => Ui.Get<Button>(main, "btnSearch").Enabled, 5));
             Ui.Get<ComboBox>(main, "cboSubBranch").SelectedIndex = 1;
             Ui.Click(main, "btnSearch");
-            Assert.True(Ui.Until(() => list.Items.Count == 3));
-            Assert.Equal("23", list.Items[2].Text);
+            Assert.True(Ui.Until(() => list.Items.Count == 1));
+            Assert.Equal("23", list.Items[0].Text);
             Assert.True(Ui.Until(() => Ui.Get<Button>(main, "btnSearch").Enabled, 5));
             main.Close();
         }

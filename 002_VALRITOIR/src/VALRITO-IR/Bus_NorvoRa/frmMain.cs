@@ -156,6 +156,7 @@ namespace NORVORA
         private void doSearch(byte address, byte line, byte branch, byte subbranch)
         {
             lstDevices.Items.Clear();
+            devices.Clear();
             btnSearch.Enabled = false;
             cboSubBranch.Enabled = false;
             tmrEnable.Interval = 3000;
