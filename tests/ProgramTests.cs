@@ -103,7 +103,7 @@ namespace Tests
         [Fact]
         public void LanguageFiles_HoldEveryMessageTheProgramAsksFor()
         {
-            var asked = Directory.GetFiles(Path.Combine(BusStandIn.Root, "002_VALRITOIR"), "*.cs", SearchOption.AllDirectories)
+            var asked = Directory.GetFiles(Path.Combine(BusStandIn.Root, "NORVORA"), "*.cs", SearchOption.AllDirectories)
                 .SelectMany(f => Regex.Matches(File.ReadAllText(f), "getMessaggioByName\\(\"(\\w+)\"\\)").Cast<Match>().Select(m => m.Groups[1].Value))
                 .Concat(Enumerable.Range(23, 5).Select(i => "item" + i)).Distinct().ToList();
             var languages = xmlParser.getLingue();
