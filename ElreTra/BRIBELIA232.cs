@@ -203,21 +203,21 @@ namespace ElreTra
         }
         private void enQueueTh(object dati)
         {
-            object[] oo = (object[])dati;
-            int ritardo = (int)oo[1];
-            byte[] data = (byte[])oo[0];
-            bool prio = (bool)oo[2];
+            object[] param = (object[])dati;
+            int ritardo = (int)param[1];
+            byte[] data = (byte[])param[0];
+            bool prio = (bool)param[2];
             
             Thread.Sleep(ritardo);
-            QueueMessage muex = new QueueMessage();
-            muex.tries = 0;
-            muex.data = data;
+            QueueMessage msg = new QueueMessage();
+            msg.tries = 0;
+            msg.data = data;
             lock (queuesLock)
             {
                 if (prio == true)
-                    prioMessagesQueue.Add(muex);
+                    prioMessagesQueue.Add(msg);
                 else
-                    messagesQueue.Add(muex);
+                    messagesQueue.Add(msg);
             }
         }
         public void enQueue(byte[] data, bool prio, bool thermomsg = false, byte add = 0, byte subbranch = 0)
@@ -325,7 +325,7 @@ namespace ElreTra
 
         private void sendFirstInQueue()
         {
-            QueueMessage muex = new QueueMessage();
+            QueueMessage msg = new QueueMessage();
             lock (queuesLock)
             {
                 if (prioMessagesQueue.Count > 0)
@@ -345,7 +345,7 @@ namespace ElreTra
                 {
                     if (prioMessagesQueue.Count > 0)
                     {
-                        muex = prioMessagesQueue[0];
+                        msg = prioMessagesQueue[0];
                         prioMessagesQueue.RemoveAt(0);
                     }
                 }
@@ -353,7 +353,7 @@ namespace ElreTra
                 {
                     if (messagesQueue.Count > 0)
                     {
-                        muex = messagesQueue[0];
+                        msg = messagesQueue[0];
                         messagesQueue.RemoveAt(0);
                     }
                 }
@@ -376,7 +376,7 @@ namespace ElreTra
             }
             port.DiscardOutBuffer();
             bool collision = false;
-            port.Write(muex.data, 0, muex.data.Length);
+            port.Write(msg.data, 0, msg.data.Length);
             collision = !port.DsrHolding;
 
             if (collision == false)
@@ -384,11 +384,11 @@ namespace ElreTra
 
             if (Plant.mon != null)
                 Plant.mon.debugLog("collision @ " + DateTime.Now.ToString("HH:mm:ss:ffff"));
-            if (muex.tries < 3)
+            if (msg.tries < 3)
             {
-                muex.tries++;
+                msg.tries++;
                 lock (queuesLock)
-                    messagesQueue.Insert(0, muex);
+                    messagesQueue.Insert(0, msg);
             }
         }
 
@@ -474,17 +474,13 @@ namespace ElreTra
         {
             if (cmd.binding == ABIRCommandBinding.NO_BINDING)
             {
-                int mittente = (byte)ABDeviceType.CENTRAL_UNIT;
-                int destinatario = (byte)ABDeviceType.SHARED_RESOURCES;
                 byte[] abm = new byte[8];
                 abm[0] = 29;
                 abm[1] = cmd.slotIndex;
-                enQueue(MessageBuilder.buildMessage((ABDeviceType)((byte)mittente), (ABDeviceType)((byte)destinatario), abm, 1, address, line, branch, subbranch, ABMessageType.PRIVATE_MAIL_SYSTEM, true), true);
+                enQueue(MessageBuilder.buildMessage(ABDeviceType.CENTRAL_UNIT, ABDeviceType.SHARED_RESOURCES, abm, 1, address, line, branch, subbranch, ABMessageType.PRIVATE_MAIL_SYSTEM, true), true);
             }
             else
             {
-                int mittente = (byte)ABDeviceType.CENTRAL_UNIT;
-                int destinatario = (byte)ABDeviceType.SHARED_RESOURCES;
                 byte[] abm = new byte[8 + cmd.ABMessage.ABMEssageData.Length];
 				abm[0] = 29;
 				abm[1] = (byte)((byte)cmd.binding << 6);
@@ -500,11 +496,11 @@ namespace ElreTra
         }
         public void readStoredCommand(byte line, byte branch, byte subbranch, byte address, byte index)
         {
-            enQueue(MessageBuilder.buildMessage((ABDeviceType)((byte)ABDeviceType.CENTRAL_UNIT), (ABDeviceType)((byte)ABDeviceType.SHARED_RESOURCES), new byte[] { 28, index }, 1, address, line, branch, subbranch, ABMessageType.PRIVATE_MAIL_SYSTEM, true), true);
+            enQueue(MessageBuilder.buildMessage(ABDeviceType.CENTRAL_UNIT, ABDeviceType.SHARED_RESOURCES, new byte[] { 28, index }, 1, address, line, branch, subbranch, ABMessageType.PRIVATE_MAIL_SYSTEM, true), true);
         }
         public void readAssigned(byte line, byte branch, byte subbranch, byte address)
         {
-            enQueue(MessageBuilder.buildMessage((ABDeviceType)((byte)ABDeviceType.CENTRAL_UNIT), (ABDeviceType)((byte)ABDeviceType.SHARED_RESOURCES), new byte[] { 0x01 }, 1, address, line, branch, subbranch, ABMessageType.STATUS_REPORT, true), true);
+            enQueue(MessageBuilder.buildMessage(ABDeviceType.CENTRAL_UNIT, ABDeviceType.SHARED_RESOURCES, new byte[] { 0x01 }, 1, address, line, branch, subbranch, ABMessageType.STATUS_REPORT, true), true);
         }
         public void SearchABIR(byte line, byte branch, byte subbranch)
         {
@@ -512,17 +508,17 @@ namespace ElreTra
             {
                 if(stopSearch == true)
                     return;
-                enQueue(MessageBuilder.buildMessage((ABDeviceType)((byte)ABDeviceType.CENTRAL_UNIT), (ABDeviceType)((byte)ABDeviceType.SHARED_RESOURCES), new byte[] { 0x89, 0x11 }, 1, i, line, branch, subbranch, ABMessageType.PARAMETERS, true), true);
+                enQueue(MessageBuilder.buildMessage(ABDeviceType.CENTRAL_UNIT, ABDeviceType.SHARED_RESOURCES, new byte[] { 0x89, 0x11 }, 1, i, line, branch, subbranch, ABMessageType.PARAMETERS, true), true);
                 Thread.Sleep(50);
             }
         }
         public void searchABIr(byte line, byte branch, byte subbranch)
         {
-            enQueue(MessageBuilder.buildMessage((ABDeviceType)((byte)ABDeviceType.CENTRAL_UNIT), (ABDeviceType)((byte)ABDeviceType.SHARED_RESOURCES), new byte[] { 0x01 }, 1, 255, line, branch, subbranch, ABMessageType.STATUS_REPORT, true), true);
+            enQueue(MessageBuilder.buildMessage(ABDeviceType.CENTRAL_UNIT, ABDeviceType.SHARED_RESOURCES, new byte[] { 0x01 }, 1, 255, line, branch, subbranch, ABMessageType.STATUS_REPORT, true), true);
         }
         public void writeParameters(byte line, byte branch, byte subbranch, byte address, byte carrier, byte remoteAddress, byte newAddress, bool toggle, byte tolerance)
         {
-            byte istal = 0; ;
+            byte istal = 0;
             if(toggle==true)
                 istal = 1;
             byte[] abm = new byte[] { 0x99, 0x00, 29, 1, 0x01, 0x04, 0x00, 0x01, 0, 0x00, 0x00, 0x00 };
@@ -531,7 +527,7 @@ namespace ElreTra
             abm[9] = carrier;
             abm[10] = istal;
             abm[11] = tolerance;
-            enQueue(MessageBuilder.buildMessage((ABDeviceType)((byte)ABDeviceType.CENTRAL_UNIT), (ABDeviceType)((byte)ABDeviceType.SHARED_RESOURCES), abm, 1, address, line, branch, subbranch, ABMessageType.PARAMETERS, true), true);
+            enQueue(MessageBuilder.buildMessage(ABDeviceType.CENTRAL_UNIT, ABDeviceType.SHARED_RESOURCES, abm, 1, address, line, branch, subbranch, ABMessageType.PARAMETERS, true), true);
         }
         #endregion
         private void analyzeMessage(byte[] data)
@@ -570,88 +566,83 @@ namespace ElreTra
 
             if ((MessageBuilder.isCRCValid(data) == true) && (MessageBuilder.isAllowed(data) == true))
             {
-                ThreadStart QuTh = null;
                 if (data.Length != (data[1] & 0x1F) + 1)
                 {
                     if (Plant.mon != null)
                         Plant.mon.debugLog("Message shorter than expected.");
                     return;
                 }
-                byte prior = (byte)((data[0] & 0xF8) >> 3);
-                short lenght = (short)((data[1] & 0x1F) - 6);
+                byte frameType = (byte)((data[0] & 0xF8) >> 3);
+                short length = (short)((data[1] & 0x1F) - 6);
                 List<Byte> dataList = new List<byte>();
-                for (int i = 0; i < lenght; i++)
+                for (int i = 0; i < length; i++)
                 {
                     dataList.Add(data[5 + i]);
                 }
                 
-                ABDeviceType mttAddr = (ABDeviceType)((byte)((data[4] & 0xF0) >> 4));
-                ABDeviceType mtnAddr = (ABDeviceType)((byte)(data[4] & 0x0F));
+                ABDeviceType dstType = (ABDeviceType)((data[4] & 0xF0) >> 4);
+                ABDeviceType srcType = (ABDeviceType)(data[4] & 0x0F);
                 #region split messages
                 byte srcAdd = data[3];
                 if (msgReceived != null)
-                    msgReceived(this, new MsgEventArgs(data[3], mtnAddr, getLineFromHeader(data), getBranchFromHeader(data), getSubBranchFromHeader(data), data[2], mttAddr, lenght, prior, dataList.ToArray()));
-                if (mtnAddr == ABDeviceType.SHARED_RESOURCES)
+                    msgReceived(this, new MsgEventArgs(data[3], srcType, getLineFromHeader(data), getBranchFromHeader(data), getSubBranchFromHeader(data), data[2], dstType, length, frameType, dataList.ToArray()));
+                if (srcType == ABDeviceType.SHARED_RESOURCES)
                 {
-                    if(prior == 3 && (byte)mttAddr == 0 && lenght == 2 )
+                    if(frameType == 3 && dstType == ABDeviceType.CENTRAL_UNIT && length == 2 )
                     {//message response to init message
                         if(diagReceived != null)
-                            diagReceived(this, new MsgEventArgs(data[3], mtnAddr, getLineFromHeader(data), getBranchFromHeader(data), getSubBranchFromHeader(data), data[2], mttAddr, lenght, prior, dataList.ToArray()));
+                            diagReceived(this, new MsgEventArgs(data[3], srcType, getLineFromHeader(data), getBranchFromHeader(data), getSubBranchFromHeader(data), data[2], dstType, length, frameType, dataList.ToArray()));
                     }
-                    else if (prior == 3 && (byte)mttAddr == 0)
+                    else if (frameType == 3 && dstType == ABDeviceType.CENTRAL_UNIT)
                     {
                         //found unit
-                        if (QuTh == null)
-                            QuTh = new ThreadStart(delegate() { enQueue(MessageBuilder.buildMessage((ABDeviceType)((byte)ABDeviceType.CENTRAL_UNIT), (ABDeviceType)((byte)ABDeviceType.SHARED_RESOURCES), new byte[] { 0x89, 0x11 }, 1, srcAdd, getLineFromHeader(data), getBranchFromHeader(data), getSubBranchFromHeader(data), ABMessageType.PARAMETERS, true), true); });
-                        Thread nuovoTh = new Thread(QuTh);
+                        Thread nuovoTh = new Thread(delegate() { enQueue(MessageBuilder.buildMessage(ABDeviceType.CENTRAL_UNIT, ABDeviceType.SHARED_RESOURCES, new byte[] { 0x89, 0x11 }, 1, srcAdd, getLineFromHeader(data), getBranchFromHeader(data), getSubBranchFromHeader(data), ABMessageType.PARAMETERS, true), true); });
                         nuovoTh.Start();
                     }
-                    else if (prior == 13 && (byte)mttAddr == 0 && lenght == 12)
+                    else if (frameType == 13 && dstType == ABDeviceType.CENTRAL_UNIT && length == 12)
                     {
                         if (parametersReceived != null)
-                            parametersReceived(this, new ParamsMsgEventArgs(data[3], mtnAddr, getLineFromHeader(data), getBranchFromHeader(data), getSubBranchFromHeader(data), data[2], mttAddr, lenght, prior, dataList.ToArray()));
+                            parametersReceived(this, new ParamsMsgEventArgs(data[3], srcType, getLineFromHeader(data), getBranchFromHeader(data), getSubBranchFromHeader(data), data[2], dstType, length, frameType, dataList.ToArray()));
                         
                     }
-                    else if (prior == 0x0f && (byte)mttAddr == 0)
+                    else if (frameType == 0x0f && dstType == ABDeviceType.CENTRAL_UNIT)
                     {
-                        if (lenght == 5 && dataList[0] == 0x3d)
+                        if (length == 5 && dataList[0] == 0x3d)
                         {
                             if (ackReceived != null)
-                                ackReceived(this, new MsgEventArgs(data[3], mtnAddr, getLineFromHeader(data), getBranchFromHeader(data), getSubBranchFromHeader(data), data[2], mttAddr, lenght, prior, dataList.ToArray()));
+                                ackReceived(this, new MsgEventArgs(data[3], srcType, getLineFromHeader(data), getBranchFromHeader(data), getSubBranchFromHeader(data), data[2], dstType, length, frameType, dataList.ToArray()));
                         }
-                        else if (lenght > 7 && lenght < 26)
+                        else if (length > 7 && length < 26)
                         {
                             if (storedvalsReceived != null)
-                                storedvalsReceived(this, new storedMsgEventArgs(data[3], mtnAddr, getLineFromHeader(data), getBranchFromHeader(data), getSubBranchFromHeader(data), data[2], mttAddr, lenght, prior, dataList.ToArray()));
+                                storedvalsReceived(this, new storedMsgEventArgs(data[3], srcType, getLineFromHeader(data), getBranchFromHeader(data), getSubBranchFromHeader(data), data[2], dstType, length, frameType, dataList.ToArray()));
                         }
                     }
-                    else if (prior == 0x08 && (byte)mttAddr == 0 && lenght == 4)
+                    else if (frameType == 0x08 && dstType == ABDeviceType.CENTRAL_UNIT && length == 4)
                     {
                         if (engagedReceived != null)
                         {
                             if (_sleepEngaged == false)
                             {
                                 sleepengaged = true;
-                                engagedReceived(this, new EngagedMsgEventArgs(data[3], mtnAddr, getLineFromHeader(data), getBranchFromHeader(data), getSubBranchFromHeader(data), data[2], mttAddr, lenght, prior, dataList.ToArray()));
+                                engagedReceived(this, new EngagedMsgEventArgs(data[3], srcType, getLineFromHeader(data), getBranchFromHeader(data), getSubBranchFromHeader(data), data[2], dstType, length, frameType, dataList.ToArray()));
 
                             }
                         }
 
                     }
-                    else if (prior == 0x0A && (byte)mttAddr == 0 && lenght == 9)
+                    else if (frameType == 0x0A && dstType == ABDeviceType.CENTRAL_UNIT && length == 9)
                     {
                         if (relayFrameProgrammazione == false)
                         {
                             if (assignedReceived != null)
-                                assignedReceived(this, new AssignedMsgEventArgs(data[3], mtnAddr, getLineFromHeader(data), getBranchFromHeader(data), getSubBranchFromHeader(data), data[2], mttAddr, lenght, prior, dataList.ToArray()));
+                                assignedReceived(this, new AssignedMsgEventArgs(data[3], srcType, getLineFromHeader(data), getBranchFromHeader(data), getSubBranchFromHeader(data), data[2], dstType, length, frameType, dataList.ToArray()));
                             
                         }
                         else
                         {
                             //device ack, reply, relaying when commissioning frame
-                            if (QuTh == null)
-                                QuTh = new ThreadStart(delegate() { enQueue(MessageBuilder.buildMessage((ABDeviceType)((byte)ABDeviceType.CENTRAL_UNIT), (ABDeviceType)((byte)ABDeviceType.SHARED_RESOURCES), new byte[] { 0x89, 0x10 }, 1, data[3], getLineFromHeader(data), getBranchFromHeader(data), getSubBranchFromHeader(data), ABMessageType.PARAMETERS, true), true); });
-                            Thread nuovoTh = new Thread(QuTh);
+                            Thread nuovoTh = new Thread(delegate() { enQueue(MessageBuilder.buildMessage(ABDeviceType.CENTRAL_UNIT, ABDeviceType.SHARED_RESOURCES, new byte[] { 0x89, 0x10 }, 1, data[3], getLineFromHeader(data), getBranchFromHeader(data), getSubBranchFromHeader(data), ABMessageType.PARAMETERS, true), true); });
                             nuovoTh.Start();
                         }
                     }
@@ -746,17 +737,17 @@ namespace ElreTra
 
                             byte prior = (byte)port.ReadByte();
                             byte lung = (byte)port.ReadByte();
-                            int lenght = ((~lung) & 0x1F) + 1;
-                            while (port.BytesToRead < (lenght - 2) && killThreads == false && DateTime.Now < scadenza)
+                            int length = ((~lung) & 0x1F) + 1;
+                            while (port.BytesToRead < (length - 2) && killThreads == false && DateTime.Now < scadenza)
                             {
                                 System.Threading.Thread.Sleep(0);
                             }
-                            if (port.BytesToRead >= lenght - 2 && lenght > 5)
+                            if (port.BytesToRead >= length - 2 && length > 5)
                             {
-                                byte[] data = new byte[lenght];
+                                byte[] data = new byte[length];
                                 data[0] = (byte)(~prior);
                                 data[1] = (byte)(~lung);
-                                for (int i = 2; i < lenght; i++)
+                                for (int i = 2; i < length; i++)
                                 {
                                     data[i] = (byte)(~port.ReadByte());
                                 }

@@ -172,7 +172,7 @@ namespace ElreTra
             _msgLen = len;
             _frameType = fType;
             _msgData = data;
-            _toggleBit = ((data[1] == 1) ? true : false);
+            _toggleBit = (data[1] == 1);
             _remoteAddress = data[2];
             _keyNumber = data[3];
         }
@@ -493,7 +493,7 @@ namespace ElreTra
 
             _remoteCode = data[8];
             _remoteCarrier = data[9];
-            _remoteToggle = ((data[10] == 0) ? false : true);
+            _remoteToggle = (data[10] != 0);
             _deviceTolerance = (ABIRTolerance)data[11];
         }
     }
@@ -752,7 +752,7 @@ namespace ElreTra
         {
             get 
             { 
-                if (offset == -32768)
+                if (offset == short.MinValue)
                 {
                     return true;
                 }

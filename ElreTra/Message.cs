@@ -31,9 +31,9 @@ namespace ElreTra
             dstBranch = getBranchFromHeader(ABMEssageHeader);
             dstSubBranch = getSubBranchFromHeader(ABMEssageHeader);
             dstAddress = ABMEssageHeader[2];
-            msgType = (ABMessageType)(byte)((ABMEssageHeader[0] & 0xF8) >> 3);
-            srcType = (ABDeviceType)(byte)(ABMEssageHeader[4] & 0x0F);
-            dstType = (ABDeviceType)(byte)((ABMEssageHeader[4] & 0xF0) >> 4);
+            msgType = (ABMessageType)((ABMEssageHeader[0] & 0xF8) >> 3);
+            srcType = (ABDeviceType)(ABMEssageHeader[4] & 0x0F);
+            dstType = (ABDeviceType)((ABMEssageHeader[4] & 0xF0) >> 4);
         }
 
         private byte getLineFromHeader(byte[] data)

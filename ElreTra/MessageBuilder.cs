@@ -472,15 +472,13 @@ namespace ElreTra
                 CRC += temp;
             }
             CRC =   (ushort)~CRC; 
-            {
-                byte[] crcBytes = BitConverter.GetBytes( CRC );
-                if ( crcOnly ) return new byte[ 2 ] { crcBytes[ 1 ], crcBytes[ 0 ] };
-                byte[] completeMessage = new byte[ data.Length + 2 ];
-                data.CopyTo( completeMessage, 0 );
-                completeMessage[ completeMessage.Length - 2 ] = crcBytes[ 1 ];
-                completeMessage[ completeMessage.Length - 1] = crcBytes[ 0];
-                return completeMessage;
-            }
+            byte[] crcBytes = BitConverter.GetBytes( CRC );
+            if ( crcOnly ) return new byte[ 2 ] { crcBytes[ 1 ], crcBytes[ 0 ] };
+            byte[] completeMessage = new byte[ data.Length + 2 ];
+            data.CopyTo( completeMessage, 0 );
+            completeMessage[ completeMessage.Length - 2 ] = crcBytes[ 1 ];
+            completeMessage[ completeMessage.Length - 1] = crcBytes[ 0];
+            return completeMessage;
         }
     }
 }
