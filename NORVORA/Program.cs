@@ -27,14 +27,14 @@ namespace NORVORA
                 lingue = xmlParser.getLingue();
                 checkIni();
 
-                bool flag = false;
-                while (!flag)
+                bool exit = false;
+                while (!exit)
                 {
                     frmBSASelection frm = new frmBSASelection();
-                    DialogResult res;
+                    DialogResult res = frm.ShowDialog();
 
-                    if ((res = frm.ShowDialog()) == DialogResult.Abort)
-                        flag = true;
+                    if (res == DialogResult.Abort)
+                        exit = true;
                     else if (res == DialogResult.OK)
                     {
                         Application.Run(new frmMain());
@@ -75,7 +75,7 @@ namespace NORVORA
                 linguaCorr = (from x in lingue where x.id == defLangId select x).First();
 
                 StreamWriter sw = new StreamWriter(GetUserDataPath() + @"\SFWIRConfig.ini", false);
-                sw.WriteLine("" + "Language=" + defLangId);
+                sw.WriteLine("Language=" + defLangId);
                 sw.Close();
 
                 linguaCorr = (from x in lingue where x.id == defLangId select x).First();
@@ -104,7 +104,7 @@ namespace NORVORA
         {
             using (StreamWriter sw = new StreamWriter(GetUserDataPath() + @"\SFWIRConfig.ini", false))
             {
-                sw.WriteLine("" + "Language=" + linguaCorr.id);
+                sw.WriteLine("Language=" + linguaCorr.id);
                 sw.Close();
             }
         }

@@ -81,11 +81,11 @@ namespace NORVORA
         {
             TranslationManager.localize(this);
 
-            cboDeviceType.Items.Add(new ByteComboItem(Program.linguaCorr.getMessaggioByName("item1"), 1));
-            cboDeviceType.Items.Add(new ByteComboItem(Program.linguaCorr.getMessaggioByName("item2"), 2));
-            cboDeviceType.Items.Add(new ByteComboItem(Program.linguaCorr.getMessaggioByName("item3"), 3));
-            cboDeviceType.Items.Add(new ByteComboItem(Program.linguaCorr.getMessaggioByName("item31"), 16));
-            cboDeviceType.Items.Add(new ByteComboItem(Program.linguaCorr.getMessaggioByName("item32"), 17));
+            cboDeviceType.Items.Add(new ByteComboItem(Program.linguaCorr.getMessaggioByName("item1"), (byte)ABDeviceFamily.LIGHT));
+            cboDeviceType.Items.Add(new ByteComboItem(Program.linguaCorr.getMessaggioByName("item2"), (byte)ABDeviceFamily.DIMMERED_LIGHT));
+            cboDeviceType.Items.Add(new ByteComboItem(Program.linguaCorr.getMessaggioByName("item3"), (byte)ABDeviceFamily.SHUTTER));
+            cboDeviceType.Items.Add(new ByteComboItem(Program.linguaCorr.getMessaggioByName("item31"), (byte)ABDeviceFamily.SOLAR_SHUTTER));
+            cboDeviceType.Items.Add(new ByteComboItem(Program.linguaCorr.getMessaggioByName("item32"), (byte)ABDeviceFamily.DOORS_WINDOWS));
 
             cboSrcDevType.Items.Add(new ByteComboItem(Program.linguaCorr.getMessaggioByName("item4"), (byte)ABDeviceType.SHARED_RESOURCES));
             cboSrcDevType.Items.Add(new ByteComboItem(Program.linguaCorr.getMessaggioByName("item5"), (byte)ABDeviceType.CENTRAL_UNIT));
@@ -108,7 +108,7 @@ namespace NORVORA
 
                 newcommanddata = null;
                 newcommandheader = null;
-                numRemoteKey.Value = (decimal)_cmd.keyCode;
+                numRemoteKey.Value = _cmd.keyCode;
                 chkRepeat.Checked = (_cmd.binding == ABIRCommandBinding.BINDING_REPEAT);
                 cboElreTraCommand.Enabled = false;
 
@@ -232,13 +232,12 @@ namespace NORVORA
 
         private string typeToNameLookup(ABDeviceType type)
         {
-            string result = Enum.GetName(typeof(ABDeviceType), type);
-            return result;
+            return Enum.GetName(typeof(ABDeviceType), type);
         }
 
         private byte getSubBranchFromHeader(byte[] data)
         {
-            if (((byte)((data[1] & 0x20) >> 5)) == 0x1)
+            if (((data[1] & 0x20) >> 5) == 0x1)
             {
                 return (byte)((data[0] & 0x7) + 1);
             }
@@ -315,7 +314,7 @@ namespace NORVORA
             {
                 if ((frkey.toggleBit == parameters.toggle) && (frkey.remoteAddress == parameters.remoteaddress))
                 {
-                    numRemoteKey.Value = (decimal)frkey.keyNumber;
+                    numRemoteKey.Value = frkey.keyNumber;
                 }
                 else
                 {
@@ -550,14 +549,14 @@ namespace NORVORA
 
         private ABDeviceType getTypeFromFamily()
         {
-            switch (((ByteComboItem)cboDeviceType.SelectedItem).id)
+            switch ((ABDeviceFamily)((ByteComboItem)cboDeviceType.SelectedItem).id)
             {
-                case 1:
+                case ABDeviceFamily.LIGHT:
                     return ABDeviceType.BINARY_OUTPUT;
-                case 2:
-                case 3:
-                case 16:
-                case 17:
+                case ABDeviceFamily.DIMMERED_LIGHT:
+                case ABDeviceFamily.SHUTTER:
+                case ABDeviceFamily.SOLAR_SHUTTER:
+                case ABDeviceFamily.DOORS_WINDOWS:
                     return ABDeviceType.ANALOG_OUTPUT;
                 default:
                     return ABDeviceType.BINARY_OUTPUT;
@@ -586,14 +585,14 @@ namespace NORVORA
         private void cboDeviceType_SelectedIndexChanged(object sender, EventArgs e)
         {
             cboCommandType.Items.Clear();
-            switch (((ByteComboItem)cboDeviceType.SelectedItem).id)
+            switch ((ABDeviceFamily)((ByteComboItem)cboDeviceType.SelectedItem).id)
             {
-                case 1:
+                case ABDeviceFamily.LIGHT:
                     cboCommandType.Items.Add(new ByteComboItem(Program.linguaCorr.getMessaggioByName("change_state"), ((byte)ABCommandType.SIMPLE_CHANGESTATE)));
                     cboCommandType.Items.Add(new ByteComboItem(Program.linguaCorr.getMessaggioByName("on"), ((byte)ABCommandType.SIMPLE_ON)));
                     cboCommandType.Items.Add(new ByteComboItem(Program.linguaCorr.getMessaggioByName("off"), ((byte)ABCommandType.SIMPLE_OFF)));
                     break;
-                case 2:
+                case ABDeviceFamily.DIMMERED_LIGHT:
                     cboCommandType.Items.Add(new ByteComboItem(Program.linguaCorr.getMessaggioByName("change_state"), (byte)ABCommandType.DIMMER_CHANGESTATE));
                     cboCommandType.Items.Add(new ByteComboItem(Program.linguaCorr.getMessaggioByName("on"), (byte)ABCommandType.DIMMER_ON));
                     cboCommandType.Items.Add(new ByteComboItem(Program.linguaCorr.getMessaggioByName("off"), (byte)ABCommandType.DIMMER_OFF));
@@ -601,15 +600,15 @@ namespace NORVORA
                     cboCommandType.Items.Add(new ByteComboItem(Program.linguaCorr.getMessaggioByName("level_decrement"), (byte)ABCommandType.DIMMER_LIGHTDOWN));
                     cboCommandType.Items.Add(new ByteComboItem(Program.linguaCorr.getMessaggioByName("set_level"), (byte)ABCommandType.DIMMER));
                     break;
-                case 3:
+                case ABDeviceFamily.SHUTTER:
                     cboCommandType.Items.Add(new ByteComboItem(Program.linguaCorr.getMessaggioByName("raise"), (byte)ABCommandType.SHUTTER_MOVEUP));
                     cboCommandType.Items.Add(new ByteComboItem(Program.linguaCorr.getMessaggioByName("lower"), (byte)ABCommandType.SHUTTER_MOVEDOWN));
                     break;
-                case 16:
+                case ABDeviceFamily.SOLAR_SHUTTER:
                     cboCommandType.Items.Add(new ByteComboItem(Program.linguaCorr.getMessaggioByName("raise"), (byte)ABCommandType.SOLAR_MOVEUP));
                     cboCommandType.Items.Add(new ByteComboItem(Program.linguaCorr.getMessaggioByName("lower"), (byte)ABCommandType.SOLAR_MOVEDOWN));
                     break;
-                case 17:
+                case ABDeviceFamily.DOORS_WINDOWS:
                     cboCommandType.Items.Add(new ByteComboItem(Program.linguaCorr.getMessaggioByName("open"), (byte)ABCommandType.DOORS_MOVEUP));
                     cboCommandType.Items.Add(new ByteComboItem(Program.linguaCorr.getMessaggioByName("close"), (byte)ABCommandType.DOORS_MOVEDOWN));
                     break;
@@ -652,7 +651,7 @@ namespace NORVORA
         {
             if ((numDimmerLevel.Value -10) % 3 !=0 )
             {
-                numDimmerLevel.Value = (decimal)((int)((numDimmerLevel.Value - 10) / 3)* 3) + 10;
+                numDimmerLevel.Value = ((int)((numDimmerLevel.Value - 10) / 3)* 3) + 10;
             }
         }
 

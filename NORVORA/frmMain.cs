@@ -91,13 +91,13 @@ namespace NORVORA
                     //remuovo prima dispositivi dalla lista
                     if (devices != null && devices.Count > 0)
                     {
-                        List<devParameters> tba = new List<devParameters>();
+                        List<devParameters> toRemove = new List<devParameters>();
                         foreach (devParameters x in devices)
                         {
                             if (x.address == e.srcAddress)
-                                tba.Add(x);
+                                toRemove.Add(x);
                         }
-                        foreach (devParameters x in tba)
+                        foreach (devParameters x in toRemove)
                         {
                             devices.Remove(x);
                         }
@@ -121,8 +121,7 @@ namespace NORVORA
         private string enumItemToText(ABIRTolerance val)
         {
             string toRet = "";
-            ABIRTolerance tmp = val;
-            switch (tmp)
+            switch (val)
             {
                 case ABIRTolerance.MAXIMUM:
                     toRet = Program.linguaCorr.getMessaggioByName("maximum");

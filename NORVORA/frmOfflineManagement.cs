@@ -56,7 +56,7 @@ namespace NORVORA
 
         private void InitializeComponent()
         {
-            System.ComponentModel.ComponentResourceManager resources; resources = new System.ComponentModel.ComponentResourceManager(typeof(frmOfflineManagement));
+            System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(frmOfflineManagement));
             this.btnLoad = new System.Windows.Forms.Button();
             this.btnSave = new System.Windows.Forms.Button();
             this.btnNew = new System.Windows.Forms.Button();
@@ -441,8 +441,7 @@ namespace NORVORA
 
         private static String typeToNameLookup(ABDeviceType type)
         {
-            String nameOutput = System.Enum.GetName(typeof(ABDeviceType), type);
-            return nameOutput;
+            return System.Enum.GetName(typeof(ABDeviceType), type);
         }
 
         private static void reverseParse(ABIRStoredCommand _cmd, out string cmdtype, out string dstAddress, out string dsttype)
@@ -466,8 +465,8 @@ namespace NORVORA
                         {
                             if (_cmd.ABMessage.ABMEssageData[0] == 0x61)
                             {
-                                if (_cmd.ABMessage.ABMEssageData[1] == (byte)0xF8) cmd_msgdata = Program.linguaCorr.getMessaggioByName("item7");
-                                else if (_cmd.ABMessage.ABMEssageData[1] == (byte)0x08) cmd_msgdata = Program.linguaCorr.getMessaggioByName("item8");
+                                if (_cmd.ABMessage.ABMEssageData[1] == 0xF8) cmd_msgdata = Program.linguaCorr.getMessaggioByName("item7");
+                                else if (_cmd.ABMessage.ABMEssageData[1] == 0x08) cmd_msgdata = Program.linguaCorr.getMessaggioByName("item8");
                             }
                         }
                         else if (_cmd.ABMessage.ABMEssageData.Length == 1)
@@ -525,8 +524,8 @@ namespace NORVORA
             lstCommands.Items.Clear();
             foreach (ABIRStoredCommand current in commands)
             {
-                String _type, _address, _da; 
-                reverseParse(current, out _da, out _address, out _type);
+                String _type, _address, _command; 
+                reverseParse(current, out _command, out _address, out _type);
 
                 ListViewItem lvi = new ListViewItem();
                 lvi.Tag = current.slotIndex;
@@ -541,7 +540,7 @@ namespace NORVORA
                 lvi.SubItems.Add(lvis);
 
                 lvis = new ListViewItem.ListViewSubItem();
-                lvis.Text = _da;
+                lvis.Text = _command;
                 lvi.SubItems.Add(lvis);
 
                 lvis = new ListViewItem.ListViewSubItem();
