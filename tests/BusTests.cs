@@ -37,7 +37,7 @@ namespace Tests
         }
 
         [Fact]
-        public void L4_SearchFindsTheReceiversOfThatSubBranchWithTheirParameters()
+        public void SearchFindsTheReceiversOfThatSubBranchWithTheirParameters()
         {
             var main = Search(0);
             Assert.Equal(new byte[] { 0x21, 0x22 }, main.Keys.OrderBy(k => k).ToArray());
@@ -52,7 +52,7 @@ namespace Tests
         }
 
         [Fact]
-        public void L4_StoredCommandIsAcknowledgedAndReadBack()
+        public void StoredCommandIsAcknowledgedAndReadBack()
         {
             MsgEventArgs ack = null;
             AssignedMsgEventArgs assigned = null;
@@ -89,7 +89,7 @@ namespace Tests
         }
 
         [Fact]
-        public void L4_WrittenParametersAreReadBack()
+        public void WrittenParametersAreReadBack()
         {
             Plant.ab.writeParameters(0, 0, 0, 0x22, 40, 0x2A, 0x22, true, (byte)ABIRTolerance.MAXIMUM);
             Thread.Sleep(300);
@@ -101,7 +101,7 @@ namespace Tests
         }
 
         [Fact]
-        public void L3_KeyPressRaisesEngaged()
+        public void KeyPressRaisesEngaged()
         {
             EngagedMsgEventArgs engaged = null;
             Plant.ab.engagedReceived += (s, e) => engaged = e;
@@ -114,7 +114,7 @@ namespace Tests
         }
 
         [Fact]
-        public void L3_FramesCutShortOnTheLineDoNotStopTheReading()
+        public void FramesCutShortOnTheLineDoNotStopTheReading()
         {
             AssignedMsgEventArgs assigned = null;
             Plant.ab.assignedReceived += (s, e) => assigned = e;
@@ -130,7 +130,7 @@ namespace Tests
         }
 
         [Fact]
-        public void L3_LostBusRaisesBusDisconnected()
+        public void LostBusRaisesBusDisconnected()
         {
             var lost = new ManualResetEventSlim();
             Plant.ab.busDisconnected += (s, e) => lost.Set();

@@ -10,7 +10,7 @@ namespace Tests
         static byte[] Plain(byte[] wire) => wire.Select(b => (byte)~b).ToArray();
 
         [Fact]
-        public void L1_FrameIsBuiltWithValidCrcAndReadBack()
+        public void FrameIsBuiltWithValidCrcAndReadBack()
         {
             byte[] frame = MessageBuilder.buildMessage(ABDeviceType.CENTRAL_UNIT, ABDeviceType.SHARED_RESOURCES, new byte[] { 0x01 }, 1, 0x21, 0, 0, 0, ABMessageType.STATUS_REPORT, false);
             Assert.Equal(new byte[] { 0x20, 0x07, 0x21, 0x01, 0xA0, 0x01 }, frame.Take(6).ToArray());
@@ -47,7 +47,7 @@ namespace Tests
         }
 
         [Fact]
-        public void L2_DeviceCommandFrames()
+        public void DeviceCommandFrames()
         {
             var light = new ABsimpleLightingDevice(1, "light", 0x12, 0, 0, 0);
             byte[] on = Plain(TXMessageManagement.simpleLightCommand(light, ABLightStatusCommand.ON));
@@ -66,7 +66,7 @@ namespace Tests
         }
 
         [Fact]
-        public void L5_EventArgsParseReceiverReplies()
+        public void EventArgsParseReceiverReplies()
         {
             var assigned = new AssignedMsgEventArgs(0x21, ABDeviceType.SHARED_RESOURCES, 0, 0, 0, 1, ABDeviceType.CENTRAL_UNIT, 9, 0x0A,
                 new byte[] { 0x01, 0x09, 0, 0, 0, 0, 0, 0, 0x40 });

@@ -47,7 +47,7 @@ namespace Tests
         }
 
         [Fact]
-        public void P1_StartDialogConnectsGoesOfflineOrExits()
+        public void StartDialogConnectsGoesOfflineOrExits()
         {
             bus = new BusStandIn();
             var start = new frmBSASelection();
@@ -73,7 +73,7 @@ namespace Tests
         }
 
         [Fact]
-        public void P1_LanguageChosenAtStartIsKeptForTheNextStart()
+        public void LanguageChosenAtStartIsKeptForTheNextStart()
         {
             var start = new frmBSASelection();
             var languages = Ui.Get<ComboBox>(start, "cboLanguage");
@@ -113,7 +113,7 @@ namespace Tests
         }
 
         [Fact]
-        public void P2_SearchListsTheReceiversOfEachSubBranch()
+        public void SearchListsTheReceiversOfEachSubBranch()
         {
             Connect();
             var main = new frmMain();
@@ -134,7 +134,7 @@ namespace Tests
         }
 
         [Fact]
-        public void P3_ParametersAreWrittenToTheReceiver()
+        public void ParametersAreWrittenToTheReceiver()
         {
             Connect();
             var form = new frmParameters(Receiver(0x22));
@@ -157,7 +157,7 @@ namespace Tests
         }
 
         [Fact]
-        public void P4_ReceiverCommandsAreReadWrittenAndCleared()
+        public void ReceiverCommandsAreReadWrittenAndCleared()
         {
             Connect();
             var form = new frmCommands(Receiver(0x21));
@@ -173,7 +173,7 @@ namespace Tests
         }
 
         [Fact]
-        public void P4_ConfigurationFileReachesTheReceiver()
+        public void ConfigurationFileReachesTheReceiver()
         {
             Connect();
             string file = Path.GetTempFileName();
@@ -193,7 +193,7 @@ namespace Tests
         }
 
         [Fact]
-        public void P5_WizardStoresTheCommandForALightAndADimmerLevel()
+        public void WizardStoresTheCommandForALightAndADimmerLevel()
         {
             var form = new frmCommandDetails(null, Receiver(0x21), 3, true);
             form.Show();
@@ -226,7 +226,7 @@ namespace Tests
         }
 
         [Fact]
-        public void P5_ManualHexCommandIsCheckedBeforeItIsStored()
+        public void ManualHexCommandIsCheckedBeforeItIsStored()
         {
             var form = new frmCommandDetails(null, Receiver(0x21), 5, true);
             form.Show();
@@ -248,7 +248,7 @@ namespace Tests
         }
 
         [Fact]
-        public void P5_KeyIsLearnedAndCommandsAreReadTestedAndReplacedOnTheBus()
+        public void KeyIsLearnedAndCommandsAreReadTestedAndReplacedOnTheBus()
         {
             Connect();
             var learn = new frmKeyAutoRead(Receiver(0x21), 0);
@@ -281,7 +281,7 @@ namespace Tests
         }
 
         [Fact]
-        public void P6_OfflineConfigurationIsSavedEncryptedAndLoadedBack()
+        public void OfflineConfigurationIsSavedEncryptedAndLoadedBack()
         {
             var form = new frmOfflineManagement();
             form.Show();
@@ -320,7 +320,7 @@ namespace Tests
         }
 
         [Fact]
-        public void P7_LostBusShowsError9AndClosesTheMainWindow()
+        public void LostBusShowsError9AndClosesTheMainWindow()
         {
             Connect();
             var main = new frmMain();
