@@ -244,6 +244,7 @@ namespace NORVORA
             frmCommandDetails f = new frmCommandDetails(null, parameters, firstFreeSlot(), false);
             if (f.ShowDialog() == DialogResult.OK)
                 writeAndShow(f._cmd);
+            f.Dispose();
         }
 
         private void btnEdit_Click(object sender, EventArgs e)
@@ -254,6 +255,7 @@ namespace NORVORA
             frmCommandDetails f = new frmCommandDetails(cmd, parameters, cmd.slotIndex, false);
             if (f.ShowDialog() == DialogResult.OK)
                 writeAndShow(f._cmd);
+            f.Dispose();
         }
 
         private void btnDel_Click(object sender, EventArgs e)

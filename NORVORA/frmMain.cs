@@ -202,6 +202,8 @@ namespace NORVORA
                 frmCommands frm = new frmCommands(dp);
                 frm.supportForm = frmpb;
                 frm.ShowDialog();
+                frm.Dispose();
+                frmpb.Dispose();
             }
         }
 

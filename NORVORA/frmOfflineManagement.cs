@@ -434,7 +434,7 @@ namespace NORVORA
 
         private static int convFromDimmerState(byte state)
         {
-                byte currdim = (byte)((state >> 3) & 49);
+                byte currdim = (byte)((state >> 3) & 0x1F);
                 if (currdim == 0) return 0;
                 return (3 * (currdim - 1)) + 10;
         }
@@ -459,6 +459,7 @@ namespace NORVORA
                                 cmd_msgdata = Program.linguaCorr.getMessaggioByName("set_level");
                                 int intensity = convFromDimmerState(_cmd.ABMessage.ABMEssageData[1]);
                                 String descript = intensity.ToString() + "%";
+                                cmd_msgdata += " " + descript;
                             }
                         }
                         else if (_cmd.ABMessage.ABMEssageData.Length == 2)
@@ -712,6 +713,7 @@ namespace NORVORA
                     commands.Add(f._cmd);
                     compilaListaComandi();
                 }
+                f.Dispose();
             }
             else
             {
@@ -756,6 +758,7 @@ namespace NORVORA
                     commands.Add(f._cmd);
                     compilaListaComandi();
                 }
+                f.Dispose();
             }
         }
     }

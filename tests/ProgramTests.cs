@@ -223,6 +223,9 @@ namespace Tests
             Assert.Equal(ABDeviceType.ANALOG_OUTPUT, dimmer.ABMessage.dstType);
             Assert.Equal(ABMessageType.ON_OFF_ANALOG_CONTROL, dimmer.ABMessage.msgType);
             Assert.Equal(new byte[] { 0x51, 0x58, 0x00 }, dimmer.ABMessage.ABMEssageData);
+            var list = new ListView();
+            frmOfflineManagement.compilaListaComandi(list, new List<ABIRStoredCommand> { dimmer });
+            Assert.Equal("Set level 40%", list.Items[0].SubItems[3].Text);
         }
 
         [Fact]
