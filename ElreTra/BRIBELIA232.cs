@@ -174,6 +174,7 @@ namespace ElreTra
         }
         public void Stop()
         {
+            killThreads = true;
             if (port != null)
             {
                 if (port.IsOpen == true)
@@ -184,7 +185,6 @@ namespace ElreTra
             }
 
             inited = false;
-            killThreads = true;
         }
 
 
@@ -326,6 +326,7 @@ namespace ElreTra
         private void sendFirstInQueue()
         {
             QueueMessage msg = new QueueMessage();
+            List<QueueMessage> queue = messagesQueue;
             lock (queuesLock)
             {
                 if (prioMessagesQueue.Count > 0)
@@ -347,6 +348,7 @@ namespace ElreTra
                     {
                         msg = prioMessagesQueue[0];
                         prioMessagesQueue.RemoveAt(0);
+                        queue = prioMessagesQueue;
                     }
                 }
                 else if (messagesQueue.Count > 0)
@@ -375,9 +377,15 @@ namespace ElreTra
                 port.DtrEnable = true;
             }
             port.DiscardOutBuffer();
-            bool collision = false;
-            port.Write(msg.data, 0, msg.data.Length);
-            collision = !port.DsrHolding;
+            bool collision = true; //una scrittura fallita si ritenta come una collisione
+            try
+            {
+                port.Write(msg.data, 0, msg.data.Length);
+                collision = !port.DsrHolding;
+            }
+            catch
+            {
+            }
 
             if (collision == false)
                 return;
@@ -388,7 +396,7 @@ namespace ElreTra
             {
                 msg.tries++;
                 lock (queuesLock)
-                    messagesQueue.Insert(0, msg);
+                    queue.Insert(0, msg);
             }
         }
 
